@@ -136,6 +136,17 @@ namespace ALMETRO.Testes
         }
 
         [Fact]
+        public void ExemploConverteEAtribuiAsPropriedadesEExecuta()
+        {
+            StringWriter saida = new StringWriter();
+            Console.SetOut(saida);
+            Exemplo.Programa.Main(new[] { "CaminhoBanco=" + banco.Caminho, "NomeBanco=Teste", "Usuario=sa", "Senha=x", "Tipo=Text", "Timeout=5",
+                "SQL=SELECT nome FROM clientes WHERE idade = @idade", "NomeP01=@idade", "TipoP01=Int32", "ValorP01=50" });
+
+            Assert.Equal("Beto" + Environment.NewLine + Environment.NewLine, saida.ToString());
+        }
+
+        [Fact]
         public void TimeoutInterrompeConsultaLentaEOServidorContinua()
         {
             SQLActivity lenta = banco.Atividade("WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 50000000) SELECT count(*) FROM c");
