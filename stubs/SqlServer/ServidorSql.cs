@@ -127,7 +127,8 @@ namespace ALMETRO.Substitutos
                     string sql = Tds.LeLote(mensagem);
                     Match criacao = CRIA_PROCEDIMENTO.Match(sql);
                     if (criacao.Success)
-                        Comando(banco, "INSERT OR REPLACE INTO __procedimentos VALUES (@p0, @p1)", criacao.Groups[1].Value, criacao.Groups[2].Value).ExecuteNonQuery();
+                        Comando(banco, "INSERT OR REPLACE INTO __procedimentos VALUES (@nome, @corpo)",
+                            new Dictionary<string, object> { { "@nome", criacao.Groups[1].Value }, { "@corpo", criacao.Groups[2].Value } }).ExecuteNonQuery();
                     else
                         EnviaRegistros(Comando(banco, sql), resposta);
                 }
@@ -155,7 +156,7 @@ namespace ALMETRO.Substitutos
                 return;
             }
 
-            string corpo = Comando(banco, "SELECT corpo FROM __procedimentos WHERE nome = @p0", nome).ExecuteScalar() as string;
+            string corpo = Comando(banco, "SELECT corpo FROM __procedimentos WHERE nome = @nome", new Dictionary<string, object> { { "@nome", nome } }).ExecuteScalar() as string;
             if (corpo == null)
                 throw new InvalidOperationException("Procedimento desconhecido: " + nome);
 
@@ -167,25 +168,14 @@ namespace ALMETRO.Substitutos
         }
 
         /// <summary>
-        /// Comando SQLite com os parâmetros da RPC
+        /// Comando SQLite com os parâmetros nomeados
         /// </summary>
-        private static SqliteCommand Comando(SqliteConnection banco, string sql, List<KeyValuePair<string, object>> parametros)
+        private static SqliteCommand Comando(SqliteConnection banco, string sql, IEnumerable<KeyValuePair<string, object>> parametros = null)
         {
             SqliteCommand comando = new SqliteCommand(sql, banco);
             if (parametros != null)
                 foreach (KeyValuePair<string, object> parametro in parametros)
                     comando.Parameters.AddWithValue(parametro.Key, parametro.Value);
-            return comando;
-        }
-
-        /// <summary>
-        /// Comando SQLite sobre a tabela de procedimentos, com os valores em @p0, @p1...
-        /// </summary>
-        private static SqliteCommand Comando(SqliteConnection banco, string sql, params string[] valores)
-        {
-            SqliteCommand comando = new SqliteCommand(sql, banco);
-            for (int i = 0; i < valores.Length; i++)
-                comando.Parameters.AddWithValue("@p" + i, valores[i]);
             return comando;
         }
 
