@@ -129,6 +129,15 @@ namespace ALMETRO.Testes
         }
 
         [Fact]
+        public void SenhaComPontoEVirgulaNaoMudaAConexao()
+        {
+            SQLActivity atividade = banco.Atividade("SELECT nome FROM clientes WHERE idade = 50");
+            atividade.Senha = "x;Database=Outro";
+
+            Assert.Equal("Beto" + Environment.NewLine, BancoFixture.Executa(atividade).RegistrosRetornados);
+        }
+
+        [Fact]
         public void ErroDoBancoChegaComoSqlException()
         {
             SqlException erro = Assert.Throws<SqlException>(() => BancoFixture.Executa(banco.Atividade("SELECT nome FROM inexistente")));

@@ -818,8 +818,12 @@ namespace ALMETRO
         /// <returns>Um objeto DbConnection pré-preenchido condizente com a conexão necessária</returns>
         private DbConnection CriaConexao()
         {
-            string conexaoSqlServer = "Server={0};Database={1};User Id={2};Password={3};";
-            return new SqlConnection(String.Format(conexaoSqlServer, CaminhoBanco, NomeBanco, Usuario, Senha));
+            SqlConnectionStringBuilder conexaoSqlServer = new SqlConnectionStringBuilder();
+            conexaoSqlServer["Server"] = CaminhoBanco;
+            conexaoSqlServer["Database"] = NomeBanco;
+            conexaoSqlServer["User Id"] = Usuario;
+            conexaoSqlServer["Password"] = Senha;
+            return new SqlConnection(conexaoSqlServer.ConnectionString);
         }
         #endregion protected_methods
         #endregion methods
