@@ -825,7 +825,7 @@ namespace ALMETRO
             conexaoSqlServer["Password"] = Senha;
             return new SqlConnection(conexaoSqlServer.ConnectionString);
         }
-        #endregion protected_methods
-        #endregion methods
+        #endregion metodos protegidos
+        #endregion metodos
     }
 }
