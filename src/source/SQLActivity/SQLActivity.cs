@@ -795,7 +795,7 @@ namespace ALMETRO
                 sql.CommandText = this.SQL;
                 sql.CommandType = this.Tipo;
                 if (this.Timeout != null)
-                    sql.CommandTimeout = Convert.ToInt32(this.Timeout);
+                    sql.CommandTimeout = this.Timeout.Value;
                 AdicionaParametrosConsulta(sql);
                 using (IDataReader registros = sql.ExecuteReader())
                     while (registros.Read())
